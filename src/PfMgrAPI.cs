@@ -538,6 +538,56 @@ namespace eNet
 
             return ERROR_INVALID_PARAMETER;
         }
+        unsafe public int queryProfileData(char* fileName, char* profileName, void* pProfile)
+        {
+            const int ERROR_SUCCESS = 0;
+            const int ERROR_INVALID_PARAMETER = 87;
+            int ret = 3;
+            string szFileName;
+            string szProfileName;
+            XmlReader r = null;
+
+            szFileName = new string(fileName);
+            szProfileName = new string(profileName);
+
+            if (File.Exists(szFileName) && !string.IsNullOrEmpty(szProfileName) && pProfile != null)
+            {
+                writelog("Enter queryProfileData(" + szProfileName + ") => PfDatabasePath: "
+                    + szFileName);
+
+                try
+                {
+                    r = XmlReader.Create(new System.IO.StringReader(m_pCryptoObj.Decode(szFileName)));
+
+                    while (r.ReadToFollowing("Profile"))
+                    {
+                        if (XPathReadProfile(r.ReadSubtree(), szProfileName, (ALRIRIO_ENM_PROFILE*)pProfile))
+                        {
+                            ret = ERROR_SUCCESS;
+                            break;
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    writelog(ex.Message);
+                    writelog(ex.StackTrace);
+                    ret = 1;
+                }
+                finally
+                {
+                    if (r != null)
+                    {
+                        r.Close();
+                    }
+                    writelog("Leave queryProfileData()");
+                }
+
+                return ret;
+            }
+
+            return ERROR_INVALID_PARAMETER;
+        }
         unsafe public int FindProfilesByAP(char* fileName, char* szSSID, void* pProfile, int* nItem)
         {
             const int ERROR_SUCCESS = 0;
