@@ -211,7 +211,7 @@ namespace eNet
                         string str = r.ReadString();
 
                         // allocate memory
-                        char* pfName = (char*)Marshal.StringToHGlobalAuto(str).ToPointer();
+                        char* pfName = (char*)Marshal.StringToHGlobalUni(str).ToPointer();
                         // get string len
                         ptr = pfName;
                         while (*ptr != '\0')
@@ -636,7 +636,7 @@ namespace eNet
                                 cloneNavigator.MoveToParent();      // Profile
                                 cloneNavigator.MoveToFirstChild();  // Name
 
-                                char* xPath = (char*)Marshal.StringToHGlobalAuto(cloneNavigator.Value).ToPointer();
+                                char* xPath = (char*)Marshal.StringToHGlobalUni(cloneNavigator.Value).ToPointer();
                                 queryProfileData(fileName, xPath, (void*)m_pTempProfile);
                                 // next item
                                 m_pTempProfile = m_pTempProfile + 1;
@@ -726,7 +726,7 @@ namespace eNet
                         if (r.NodeType == XmlNodeType.Element && r.Name.Equals("Version"))
                         {
                             str = r.ReadString();
-                            char* src = (char*)Marshal.StringToHGlobalAuto(str).ToPointer();
+                            char* src = (char*)Marshal.StringToHGlobalUni(str).ToPointer();
                             char* s = src;
                             char* d = version;
                             char n;
@@ -1092,7 +1092,7 @@ namespace eNet
                             pConnvertAddr = (char*)Helper.malloc(uiBufferLen);
 
                             szApn = pConnvertAddr;
-                            szApnInside = (char*)Marshal.StringToHGlobalAuto(str).ToPointer();
+                            szApnInside = (char*)Marshal.StringToHGlobalUni(str).ToPointer();
                             char* ptr = szApnInside;
                             pConnvertAddr = szApn;
                             do
@@ -2350,7 +2350,7 @@ namespace eNet
 
             if (string.Compare(szProfileName, szProfileNameInside, true) == 0)
             {
-                char* tmpHeapString = (char*)Marshal.StringToHGlobalAuto(szProfileNameInside).ToPointer();
+                char* tmpHeapString = (char*)Marshal.StringToHGlobalUni(szProfileNameInside).ToPointer();
                 char* ptr1 = tmpHeapString;
                 char temp;
                 char* dest;
@@ -2682,7 +2682,7 @@ namespace eNet
 
                             if (reader.ReadToFollowing("SSID"))
                             {
-                                tmpHeapString = (char*)Marshal.StringToHGlobalAuto(reader.ReadString()).ToPointer();
+                                tmpHeapString = (char*)Marshal.StringToHGlobalUni(reader.ReadString()).ToPointer();
                                 ptr1 = tmpHeapString;
                                 dest = m_pProfile->WLANSetting.ap[i].szSSID;
 
@@ -2925,7 +2925,7 @@ namespace eNet
                     {
                         if (reader.ReadToFollowing("CustomProgramPath"))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                                 reader.ReadString()).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->PPPoESetting.szCustomProgramPath;
@@ -2947,7 +2947,7 @@ namespace eNet
 
                     if (reader.ReadToFollowing("ConnName"))
                     {
-                        tmpHeapString = (char*)Marshal.StringToHGlobalAuto(
+                        tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                             reader.ReadString()).ToPointer();
                         ptr1 = tmpHeapString;
                         dest = m_pProfile->PPPoESetting.szConnName;
@@ -3107,7 +3107,7 @@ namespace eNet
                                 break;
                             }
 
-                            char* tmpHeapString1 = (char*)Marshal.StringToHGlobalAuto(
+                            char* tmpHeapString1 = (char*)Marshal.StringToHGlobalUni(
                                 reader.ReadString()).ToPointer();
                             char* ptr12 = tmpHeapString1;
                             char* dest2 = m_pProfile->SharedFolder[i].szSharedName;
@@ -3128,7 +3128,7 @@ namespace eNet
                                 break;
                             }
 
-                            tmpHeapString1 = (char*)Marshal.StringToHGlobalAuto(
+                            tmpHeapString1 = (char*)Marshal.StringToHGlobalUni(
                                 reader.ReadString()).ToPointer();
                             ptr12 = tmpHeapString1;
                             dest2 = m_pProfile->SharedFolder[i].szSharedFolder;
@@ -3163,7 +3163,7 @@ namespace eNet
                 {
                     if (reader.ReadToFollowing("DefaultPrinter"))
                     {
-                        char* tmpHeapString1 = (char*)Marshal.StringToHGlobalAuto(
+                        char* tmpHeapString1 = (char*)Marshal.StringToHGlobalUni(
                             reader.ReadString()).ToPointer();
                         char* ptr12 = tmpHeapString1;
                         char* dest2 = m_pProfile->szDefaultPrinter;
@@ -3208,7 +3208,7 @@ namespace eNet
                                 break;
                             }
 
-                            char* tmpHeapString1 = (char*)Marshal.StringToHGlobalAuto(
+                            char* tmpHeapString1 = (char*)Marshal.StringToHGlobalUni(
                                 reader.ReadString()).ToPointer();
                             char* ptr12 = tmpHeapString1;
                             char* dest2 = m_pProfile->LaunchProgram[i].szProgram;
@@ -3255,7 +3255,7 @@ namespace eNet
 
                         if (reader.ReadToNextSibling("ConnName"))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(reader.ReadString()).ToPointer();
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(reader.ReadString()).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->GPRS3GSetting.szConnName;
 
@@ -3275,7 +3275,7 @@ namespace eNet
 
                         if (reader.ReadToNextSibling("ModemName"))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(reader.ReadString()).ToPointer();
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(reader.ReadString()).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->GPRS3GSetting.szModemName;
 
@@ -3295,7 +3295,7 @@ namespace eNet
 
                         if (reader.ReadToNextSibling("UserName"))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(reader.ReadString()).ToPointer();
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(reader.ReadString()).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->GPRS3GSetting.szUserName;
 
@@ -3315,7 +3315,7 @@ namespace eNet
 
                         if (reader.ReadToNextSibling("Password"))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(reader.ReadString()).ToPointer();
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(reader.ReadString()).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->GPRS3GSetting.szPassword;
 
@@ -3335,7 +3335,7 @@ namespace eNet
 
                         if (reader.ReadToNextSibling("PhoneNumber"))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(reader.ReadString()).ToPointer();
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(reader.ReadString()).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->GPRS3GSetting.szPhoneNumber;
 
@@ -3357,7 +3357,7 @@ namespace eNet
                         {
                             if (reader.ReadToNextSibling("Apn"))
                             {
-                                tmpHeapString = (char*)Marshal.StringToHGlobalAuto(reader.ReadString()).ToPointer();
+                                tmpHeapString = (char*)Marshal.StringToHGlobalUni(reader.ReadString()).ToPointer();
                                 ptr1 = tmpHeapString;
                                 dest = m_pProfile->GPRS3GSetting.szAPN;
 
@@ -3584,7 +3584,7 @@ namespace eNet
 
             if (myNavigator.MoveToChild("Name",""))
             {
-                char* tmpHeapString = (char*)Marshal.StringToHGlobalAuto(myNavigator.Value.ToString()).ToPointer();
+                char* tmpHeapString = (char*)Marshal.StringToHGlobalUni(myNavigator.Value.ToString()).ToPointer();
                 char* ptr1 = tmpHeapString;
                 char temp;
                 char* dest;
@@ -3823,7 +3823,7 @@ namespace eNet
 
                                         if (myNavigator.MoveToChild("SSID", ""))
                                         {
-                                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(myNavigator.Value).ToPointer();
+                                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(myNavigator.Value).ToPointer();
                                             ptr1 = tmpHeapString;
                                             dest = m_pProfile->WLANSetting.ap[i].szSSID;
 
@@ -4003,7 +4003,7 @@ namespace eNet
                     {
                         if (myNavigator.MoveToNext("CustomProgramPath", ""))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                                 myNavigator.Value).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->PPPoESetting.szCustomProgramPath;
@@ -4021,7 +4021,7 @@ namespace eNet
 
                     if (myNavigator.MoveToNext("ConnName", ""))
                     {
-                        tmpHeapString = (char*)Marshal.StringToHGlobalAuto(
+                        tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                             myNavigator.Value).ToPointer();
                         ptr1 = tmpHeapString;
                         dest = m_pProfile->PPPoESetting.szConnName;
@@ -4135,7 +4135,7 @@ namespace eNet
                                     break;
                                 }
 
-                                tmpHeapString = (char*)Marshal.StringToHGlobalAuto(
+                                tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                                     myNavigator.Value).ToPointer();
                                 ptr1 = tmpHeapString;
                                 dest = m_pProfile->SharedFolder[i].szSharedName;
@@ -4154,7 +4154,7 @@ namespace eNet
                                     break;
                                 }
 
-                                tmpHeapString = (char*)Marshal.StringToHGlobalAuto(
+                                tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                                     myNavigator.Value).ToPointer();
                                 ptr1 = tmpHeapString;
                                 dest = m_pProfile->SharedFolder[i].szSharedFolder;
@@ -4186,7 +4186,7 @@ namespace eNet
                     if (myNavigator.MoveToNext("DefaultPrinter", ""))
                     {
 
-                        tmpHeapString = (char*)Marshal.StringToHGlobalAuto(
+                        tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                             myNavigator.Value).ToPointer();
                         ptr1 = tmpHeapString;
                         dest = m_pProfile->szDefaultPrinter;
@@ -4218,7 +4218,7 @@ namespace eNet
                     {
                         if (myNavigator.MoveToNext("Program", ""))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                                 myNavigator.Value).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->LaunchProgram[i].szProgram;
@@ -4251,7 +4251,7 @@ namespace eNet
 
                         if (myNavigator.MoveToNext("ConnName", ""))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(myNavigator.Value).ToPointer();
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(myNavigator.Value).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->GPRS3GSetting.szConnName;
 
@@ -4267,7 +4267,7 @@ namespace eNet
 
                         if (myNavigator.MoveToNext("ModemName", ""))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(myNavigator.Value).ToPointer();
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(myNavigator.Value).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->GPRS3GSetting.szModemName;
 
@@ -4283,7 +4283,7 @@ namespace eNet
 
                         if (myNavigator.MoveToNext("UserName", ""))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(myNavigator.Value).ToPointer();
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(myNavigator.Value).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->GPRS3GSetting.szUserName;
 
@@ -4299,7 +4299,7 @@ namespace eNet
 
                         if (myNavigator.MoveToNext("Password", ""))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(myNavigator.Value).ToPointer();
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(myNavigator.Value).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->GPRS3GSetting.szPassword;
 
@@ -4315,7 +4315,7 @@ namespace eNet
 
                         if (myNavigator.MoveToNext("PhoneNumber", ""))
                         {
-                            tmpHeapString = (char*)Marshal.StringToHGlobalAuto(myNavigator.Value).ToPointer();
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(myNavigator.Value).ToPointer();
                             ptr1 = tmpHeapString;
                             dest = m_pProfile->GPRS3GSetting.szPhoneNumber;
 
@@ -4333,7 +4333,7 @@ namespace eNet
                         {
                             if (myNavigator.MoveToNext("Apn", ""))
                             {
-                                tmpHeapString = (char*)Marshal.StringToHGlobalAuto(myNavigator.Value).ToPointer();
+                                tmpHeapString = (char*)Marshal.StringToHGlobalUni(myNavigator.Value).ToPointer();
                                 ptr1 = tmpHeapString;
                                 dest = m_pProfile->GPRS3GSetting.szAPN;
 
