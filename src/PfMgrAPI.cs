@@ -691,7 +691,7 @@ namespace eNet
                 profile = m_pCryptoObj.Decode(new string(fileName));
 
                 path = new string(fileName);
-                int dot = path.IndexOf('.');
+                int dot = path.LastIndexOf('.');
                 if (dot != -1)
                 {                    
                     path = path.Substring(0, dot) + ".xml";
