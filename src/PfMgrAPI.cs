@@ -690,12 +690,7 @@ namespace eNet
             {
                 profile = m_pCryptoObj.Decode(new string(fileName));
 
-                path = new string(fileName);
-                int dot = path.LastIndexOf('.');
-                if (dot != -1)
-                {                    
-                    path = path.Substring(0, dot) + ".xml";
-                }
+                path = Path.ChangeExtension(new string(fileName), ".xml");
 
                 StreamWriter sw = File.CreateText(path);
                 sw.WriteLine(profile);
@@ -1147,7 +1142,7 @@ namespace eNet
             }
             try
             {
-                StreamReader rw = File.OpenText(szInFileName);
+                using StreamReader rw = File.OpenText(szInFileName);
                 m_pCryptoObj.EncryptFileW(rw.ReadToEnd(), szOutFileName);
             }
             catch (Exception ex)

@@ -274,6 +274,15 @@ namespace eNet.Tests
                 Assert.Equal(0, m_pApi.exportProfile2Txt(pDb));
             }
             Assert.Contains(szPlainXml, File.ReadAllText(Path.Combine(szFolder, "profile.xml")));
+
+            // a database with no extension keeps its encoded file and gets the .xml beside it
+            File.Move(szDatabase, Path.Combine(szFolder, "profile"));
+            fixed (char* pDb = Path.Combine(szFolder, "profile"))
+            {
+                Assert.Equal(0, m_pApi.exportProfile2Txt(pDb));
+            }
+            Assert.Equal(szPlainXml, m_pApi.Decode(Path.Combine(szFolder, "profile")));
+            Assert.False(File.Exists(Path.Combine(m_szFolder, "enm.xml")));
         }
 
         [Fact]
