@@ -637,7 +637,7 @@ namespace eNet
                                 cloneNavigator.MoveToFirstChild();  // Name
 
                                 char* xPath = (char*)Marshal.StringToHGlobalUni(cloneNavigator.Value).ToPointer();
-                                queryProfileData(fileName, xPath, (void*)m_pTempProfile);
+                                queryProfileData(fileName, xPath, m_pTempProfile);
                                 // next item
                                 m_pTempProfile = m_pTempProfile + 1;
                                 Marshal.FreeHGlobal((IntPtr)xPath);
@@ -775,7 +775,7 @@ namespace eNet
 
         unsafe public bool isProfileDatabaseExisted(char* fileName)
         {
-            return (!File.Exists(new string(fileName))) ? false : true;
+            return File.Exists(new string(fileName));
         }
 
         unsafe public int WriteCheckSum(char* fileName, UInt32 checkSum)
@@ -1506,19 +1506,19 @@ namespace eNet
                     nodeLANSetting = mxDoc.CreateElement("IPAddress");
                     {
                         nodeIP = mxDoc.CreateElement("nField0");
-                        nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.IPAddress.field0)).ToString()));
+                        nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.IPAddress.field0.ToString()));
                         nodeLANSetting.AppendChild(nodeIP);
 
                         nodeIP = mxDoc.CreateElement("nField1");
-                        nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.IPAddress.field1)).ToString()));
+                        nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.IPAddress.field1.ToString()));
                         nodeLANSetting.AppendChild(nodeIP);
 
                         nodeIP = mxDoc.CreateElement("nField2");
-                        nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.IPAddress.field2)).ToString()));
+                        nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.IPAddress.field2.ToString()));
                         nodeLANSetting.AppendChild(nodeIP);
 
                         nodeIP = mxDoc.CreateElement("nField3");
-                        nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.IPAddress.field3)).ToString()));
+                        nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.IPAddress.field3.ToString()));
                         nodeLANSetting.AppendChild(nodeIP);
                     }
                     mxNodeNewElement.AppendChild(nodeLANSetting);
@@ -1526,19 +1526,19 @@ namespace eNet
                     nodeLANSetting = mxDoc.CreateElement("SubnetMask");
                     {
                         subnetMask = mxDoc.CreateElement("nField0");
-                        subnetMask.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.SubnetMask.field0)).ToString()));
+                        subnetMask.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.SubnetMask.field0.ToString()));
                         nodeLANSetting.AppendChild(subnetMask);
 
                         subnetMask = mxDoc.CreateElement("nField1");
-                        subnetMask.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.SubnetMask.field1)).ToString()));
+                        subnetMask.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.SubnetMask.field1.ToString()));
                         nodeLANSetting.AppendChild(subnetMask);
 
                         subnetMask = mxDoc.CreateElement("nField2");
-                        subnetMask.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.SubnetMask.field2)).ToString()));
+                        subnetMask.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.SubnetMask.field2.ToString()));
                         nodeLANSetting.AppendChild(subnetMask);
 
                         subnetMask = mxDoc.CreateElement("nField3");
-                        subnetMask.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.SubnetMask.field3)).ToString()));
+                        subnetMask.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.SubnetMask.field3.ToString()));
                         nodeLANSetting.AppendChild(subnetMask);
                     }
                     mxNodeNewElement.AppendChild(nodeLANSetting);
@@ -1546,19 +1546,19 @@ namespace eNet
                     nodeLANSetting = mxDoc.CreateElement("DefaultGateway");
                     {
                         defaultGateway = mxDoc.CreateElement("nField0");
-                        defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.DefaultGateway.field0)).ToString()));
+                        defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.DefaultGateway.field0.ToString()));
                         nodeLANSetting.AppendChild(defaultGateway);
 
                         defaultGateway = mxDoc.CreateElement("nField1");
-                        defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.DefaultGateway.field1)).ToString()));
+                        defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.DefaultGateway.field1.ToString()));
                         nodeLANSetting.AppendChild(defaultGateway);
 
                         defaultGateway = mxDoc.CreateElement("nField2");
-                        defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.DefaultGateway.field2)).ToString()));
+                        defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.DefaultGateway.field2.ToString()));
                         nodeLANSetting.AppendChild(defaultGateway);
 
                         defaultGateway = mxDoc.CreateElement("nField3");
-                        defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.DefaultGateway.field3)).ToString()));
+                        defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.DefaultGateway.field3.ToString()));
                         nodeLANSetting.AppendChild(defaultGateway);
                     }
                     mxNodeNewElement.AppendChild(nodeLANSetting);
@@ -1567,27 +1567,27 @@ namespace eNet
                         gatewayMAC = mxDoc.CreateElement("GatewayMACAddr");
                         {
                             defaultGateway = mxDoc.CreateElement("nField0");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field0)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field0.ToString()));
                             gatewayMAC.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField1");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field1)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field1.ToString()));
                             gatewayMAC.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField2");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field2)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field2.ToString()));
                             gatewayMAC.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField3");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field3)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field3.ToString()));
                             gatewayMAC.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField4");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field4)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field4.ToString()));
                             gatewayMAC.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField5");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field5)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.GatewayMACAddr.field5.ToString()));
                             gatewayMAC.AppendChild(defaultGateway);
                         }
                         mxNodeNewElement.AppendChild(gatewayMAC);
@@ -1596,19 +1596,19 @@ namespace eNet
                         {
 
                             defaultGateway = mxDoc.CreateElement("nField0");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.GatewayIPAddr.field0)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.GatewayIPAddr.field0.ToString()));
                             gatewayIP.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField1");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.GatewayIPAddr.field1)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.GatewayIPAddr.field1.ToString()));
                             gatewayIP.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField2");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.GatewayIPAddr.field2)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.GatewayIPAddr.field2.ToString()));
                             gatewayIP.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField3");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.GatewayIPAddr.field3)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.GatewayIPAddr.field3.ToString()));
                             gatewayIP.AppendChild(defaultGateway);
                         }
                         mxNodeNewElement.AppendChild(gatewayIP);
@@ -1617,19 +1617,19 @@ namespace eNet
                             priDNSAddr = mxDoc.CreateElement("PriDNSAddress");
                             {
                                 defaultGateway = mxDoc.CreateElement("nField0");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.PriDNSAddress.field0)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.PriDNSAddress.field0.ToString()));
                                 priDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField1");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.PriDNSAddress.field1)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.PriDNSAddress.field1.ToString()));
                                 priDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField2");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.PriDNSAddress.field2)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.PriDNSAddress.field2.ToString()));
                                 priDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField3");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.PriDNSAddress.field3)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.PriDNSAddress.field3.ToString()));
                                 priDNSAddr.AppendChild(defaultGateway);
                             }
                             mxNodeNewElement.AppendChild(priDNSAddr);
@@ -1637,19 +1637,19 @@ namespace eNet
                             secDNSAddr = mxDoc.CreateElement("SecDNSAddress");
                             {
                                 defaultGateway = mxDoc.CreateElement("nField0");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.SecDNSAddress.field0)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.SecDNSAddress.field0.ToString()));
                                 secDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField1");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.SecDNSAddress.field1)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.SecDNSAddress.field1.ToString()));
                                 secDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField2");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.SecDNSAddress.field2)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.SecDNSAddress.field2.ToString()));
                                 secDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField3");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->LANSetting.TCPIPSetting.SecDNSAddress.field3)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->LANSetting.TCPIPSetting.SecDNSAddress.field3.ToString()));
                                 secDNSAddr.AppendChild(defaultGateway);
                             }
 
@@ -1668,7 +1668,7 @@ namespace eNet
             mxNodeNewElement.AppendChild(nodeWLANSetting);
             {
                 nodeWLANSetting = mxDoc.CreateElement("APSetting");
-                for (int i = 0; i < (int)m_pProfile->WLANSetting.nAP; i++)
+                for (int i = 0; i < m_pProfile->WLANSetting.nAP; i++)
                 {
                     nodeAP = mxDoc.CreateElement("AP");
                     {
@@ -1747,19 +1747,19 @@ namespace eNet
                         nodeWLANSetting = mxDoc.CreateElement("IPAddress");
                         {
                             nodeIP = mxDoc.CreateElement("nField0");
-                            nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.IPAddress.field0)).ToString()));
+                            nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.IPAddress.field0.ToString()));
                             nodeWLANSetting.AppendChild(nodeIP);
 
                             nodeIP = mxDoc.CreateElement("nField1");
-                            nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.IPAddress.field1)).ToString()));
+                            nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.IPAddress.field1.ToString()));
                             nodeWLANSetting.AppendChild(nodeIP);
 
                             nodeIP = mxDoc.CreateElement("nField2");
-                            nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.IPAddress.field2)).ToString()));
+                            nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.IPAddress.field2.ToString()));
                             nodeWLANSetting.AppendChild(nodeIP);
 
                             nodeIP = mxDoc.CreateElement("nField3");
-                            nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.IPAddress.field3)).ToString()));
+                            nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.IPAddress.field3.ToString()));
                             nodeWLANSetting.AppendChild(nodeIP);
                         }
                         mxNodeNewElement.AppendChild(nodeWLANSetting);
@@ -1767,19 +1767,19 @@ namespace eNet
                         nodeWLANSetting = mxDoc.CreateElement("SubnetMask");
                         {
                             subnetMask = mxDoc.CreateElement("nField0");
-                            subnetMask.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.SubnetMask.field0)).ToString()));
+                            subnetMask.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.SubnetMask.field0.ToString()));
                             nodeWLANSetting.AppendChild(subnetMask);
 
                             subnetMask = mxDoc.CreateElement("nField1");
-                            subnetMask.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.SubnetMask.field1)).ToString()));
+                            subnetMask.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.SubnetMask.field1.ToString()));
                             nodeWLANSetting.AppendChild(subnetMask);
 
                             subnetMask = mxDoc.CreateElement("nField2");
-                            subnetMask.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.SubnetMask.field2)).ToString()));
+                            subnetMask.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.SubnetMask.field2.ToString()));
                             nodeWLANSetting.AppendChild(subnetMask);
 
                             subnetMask = mxDoc.CreateElement("nField3");
-                            subnetMask.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.SubnetMask.field3)).ToString()));
+                            subnetMask.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.SubnetMask.field3.ToString()));
                             nodeWLANSetting.AppendChild(subnetMask);
                         }
                         mxNodeNewElement.AppendChild(nodeWLANSetting);
@@ -1787,19 +1787,19 @@ namespace eNet
                         nodeWLANSetting = mxDoc.CreateElement("DefaultGateway");
                         {
                             defaultGateway = mxDoc.CreateElement("nField0");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.DefaultGateway.field0)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.DefaultGateway.field0.ToString()));
                             nodeWLANSetting.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField1");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.DefaultGateway.field1)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.DefaultGateway.field1.ToString()));
                             nodeWLANSetting.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField2");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.DefaultGateway.field2)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.DefaultGateway.field2.ToString()));
                             nodeWLANSetting.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField3");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.DefaultGateway.field3)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.DefaultGateway.field3.ToString()));
                             nodeWLANSetting.AppendChild(defaultGateway);
                         }
                         mxNodeNewElement.AppendChild(nodeWLANSetting);
@@ -1808,19 +1808,19 @@ namespace eNet
                             nodeWLANSetting = mxDoc.CreateElement("PriDNSAddress");
                             {
                                 defaultGateway = mxDoc.CreateElement("nField0");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.PriDNSAddress.field0)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.PriDNSAddress.field0.ToString()));
                                 nodeWLANSetting.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField1");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.PriDNSAddress.field1)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.PriDNSAddress.field1.ToString()));
                                 nodeWLANSetting.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField2");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.PriDNSAddress.field2)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.PriDNSAddress.field2.ToString()));
                                 nodeWLANSetting.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField3");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.PriDNSAddress.field3)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.PriDNSAddress.field3.ToString()));
                                 nodeWLANSetting.AppendChild(defaultGateway);
                             }
                             mxNodeNewElement.AppendChild(nodeWLANSetting);
@@ -1828,19 +1828,19 @@ namespace eNet
                             nodeWLANSetting = mxDoc.CreateElement("SecDNSAddress");
                             {
                                 defaultGateway = mxDoc.CreateElement("nField0");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.SecDNSAddress.field0)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.SecDNSAddress.field0.ToString()));
                                 nodeWLANSetting.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField1");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.SecDNSAddress.field1)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.SecDNSAddress.field1.ToString()));
                                 nodeWLANSetting.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField2");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.SecDNSAddress.field2)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.SecDNSAddress.field2.ToString()));
                                 nodeWLANSetting.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField3");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->WLANSetting.TCPIPSetting.SecDNSAddress.field3)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->WLANSetting.TCPIPSetting.SecDNSAddress.field3.ToString()));
                                 nodeWLANSetting.AppendChild(defaultGateway);
                             }
                             mxNodeNewElement.AppendChild(nodeWLANSetting);
@@ -2021,7 +2021,7 @@ namespace eNet
                 {
                     if (m_pProfile->ProxySetting.bUseProxyServer)
                     {
-                        nodeWLANSetting.AppendChild(mxDoc.CreateTextNode(((Int32)(m_pProfile->ProxySetting.nServerport)).ToString()));
+                        nodeWLANSetting.AppendChild(mxDoc.CreateTextNode(m_pProfile->ProxySetting.nServerport.ToString()));
                     }
                 }
                 mxNodeNewElement.AppendChild(nodeWLANSetting);
@@ -2048,7 +2048,7 @@ namespace eNet
 
             folderSetting = mxDoc.CreateElement("SharedFolderSetting");
             folderCount = mxDoc.CreateElement("SharedFolderCount");
-            folderCount.AppendChild(mxDoc.CreateTextNode(((Int32)m_pProfile->nSharedFolderCount).ToString()));
+            folderCount.AppendChild(mxDoc.CreateTextNode(m_pProfile->nSharedFolderCount.ToString()));
             folderSetting.AppendChild(folderCount);
 
             if (m_pProfile->bSharedFolder)
@@ -2114,7 +2114,7 @@ namespace eNet
 
             launchPrgSetting = mxDoc.CreateElement("ProgramSetting");
             nodePrgCount = mxDoc.CreateElement("ProgramCount");
-            nodePrgCount.AppendChild(mxDoc.CreateTextNode(((Int32)m_pProfile->nLaunchProgramCount).ToString()));
+            nodePrgCount.AppendChild(mxDoc.CreateTextNode(m_pProfile->nLaunchProgramCount.ToString()));
             launchPrgSetting.AppendChild(nodePrgCount);
 
             if (m_pProfile->bLaunchProgram)
@@ -2159,7 +2159,7 @@ namespace eNet
             if (m_pProfile->b3G_GPRS_Setting)
             {
                 typeSetting = mxDoc.CreateElement("Type");
-                typeSetting.AppendChild(mxDoc.CreateTextNode(((Int32)m_pProfile->GPRS3GSetting.nConnTypeSetting).ToString()));
+                typeSetting.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.nConnTypeSetting.ToString()));
                 g3GGPRSSetting.AppendChild(typeSetting);
 
                 connSetting = mxDoc.CreateElement("ConnName");
@@ -2225,19 +2225,19 @@ namespace eNet
                         typeSetting = mxDoc.CreateElement("IPAddress");
                         {
                             nodeIP = mxDoc.CreateElement("nField0");
-                            nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.IPAddress.field0)).ToString()));
+                            nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.IPAddress.field0.ToString()));
                             typeSetting.AppendChild(nodeIP);
 
                             nodeIP = mxDoc.CreateElement("nField1");
-                            nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.IPAddress.field1)).ToString()));
+                            nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.IPAddress.field1.ToString()));
                             typeSetting.AppendChild(nodeIP);
 
                             nodeIP = mxDoc.CreateElement("nField2");
-                            nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.IPAddress.field2)).ToString()));
+                            nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.IPAddress.field2.ToString()));
                             typeSetting.AppendChild(nodeIP);
 
                             nodeIP = mxDoc.CreateElement("nField3");
-                            nodeIP.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.IPAddress.field3)).ToString()));
+                            nodeIP.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.IPAddress.field3.ToString()));
                             typeSetting.AppendChild(nodeIP);
                         }
                         g3GGPRSSetting.AppendChild(typeSetting);
@@ -2245,19 +2245,19 @@ namespace eNet
                         gatewayMAC = mxDoc.CreateElement("SubnetMask");
                         {
                             defaultGateway = mxDoc.CreateElement("nField0");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.SubnetMask.field0)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.SubnetMask.field0.ToString()));
                             gatewayMAC.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField1");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.SubnetMask.field1)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.SubnetMask.field1.ToString()));
                             gatewayMAC.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField2");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.SubnetMask.field2)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.SubnetMask.field2.ToString()));
                             gatewayMAC.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField3");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.SubnetMask.field3)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.SubnetMask.field3.ToString()));
                             gatewayMAC.AppendChild(defaultGateway);
                         }
                         g3GGPRSSetting.AppendChild(gatewayMAC);
@@ -2266,19 +2266,19 @@ namespace eNet
                         {
 
                             defaultGateway = mxDoc.CreateElement("nField0");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.DefaultGateway.field0)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.DefaultGateway.field0.ToString()));
                             gatewayIP.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField1");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.DefaultGateway.field1)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.DefaultGateway.field1.ToString()));
                             gatewayIP.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField2");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.DefaultGateway.field2)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.DefaultGateway.field2.ToString()));
                             gatewayIP.AppendChild(defaultGateway);
 
                             defaultGateway = mxDoc.CreateElement("nField3");
-                            defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.DefaultGateway.field3)).ToString()));
+                            defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.DefaultGateway.field3.ToString()));
                             gatewayIP.AppendChild(defaultGateway);
                         }
                         g3GGPRSSetting.AppendChild(gatewayIP);
@@ -2287,19 +2287,19 @@ namespace eNet
                             priDNSAddr = mxDoc.CreateElement("PriDNSAddress");
                             {
                                 defaultGateway = mxDoc.CreateElement("nField0");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.PriDNSAddress.field0)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.PriDNSAddress.field0.ToString()));
                                 priDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField1");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.PriDNSAddress.field1)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.PriDNSAddress.field1.ToString()));
                                 priDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField2");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.PriDNSAddress.field2)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.PriDNSAddress.field2.ToString()));
                                 priDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField3");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.PriDNSAddress.field3)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.PriDNSAddress.field3.ToString()));
                                 priDNSAddr.AppendChild(defaultGateway);
                             }
                             g3GGPRSSetting.AppendChild(priDNSAddr);
@@ -2307,19 +2307,19 @@ namespace eNet
                             secDNSAddr = mxDoc.CreateElement("SecDNSAddress");
                             {
                                 defaultGateway = mxDoc.CreateElement("nField0");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.SecDNSAddress.field0)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.SecDNSAddress.field0.ToString()));
                                 secDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField1");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.SecDNSAddress.field1)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.SecDNSAddress.field1.ToString()));
                                 secDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField2");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.SecDNSAddress.field2)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.SecDNSAddress.field2.ToString()));
                                 secDNSAddr.AppendChild(defaultGateway);
 
                                 defaultGateway = mxDoc.CreateElement("nField3");
-                                defaultGateway.AppendChild(mxDoc.CreateTextNode(((byte)(m_pProfile->GPRS3GSetting.TCPIPSetting.SecDNSAddress.field3)).ToString()));
+                                defaultGateway.AppendChild(mxDoc.CreateTextNode(m_pProfile->GPRS3GSetting.TCPIPSetting.SecDNSAddress.field3.ToString()));
                                 secDNSAddr.AppendChild(defaultGateway);
                             }
 
@@ -3579,7 +3579,7 @@ namespace eNet
 
             if (myNavigator.MoveToChild("Name",""))
             {
-                char* tmpHeapString = (char*)Marshal.StringToHGlobalUni(myNavigator.Value.ToString()).ToPointer();
+                char* tmpHeapString = (char*)Marshal.StringToHGlobalUni(myNavigator.Value).ToPointer();
                 char* ptr1 = tmpHeapString;
                 char temp;
                 char* dest;
@@ -3807,7 +3807,7 @@ namespace eNet
 
                                 if (myNavigator.MoveToNext("APSetting", ""))
                                 {
-                                    for (int i = 0; i < (int)m_pProfile->WLANSetting.nAP; i++)
+                                    for (int i = 0; i < m_pProfile->WLANSetting.nAP; i++)
                                     {
                                         if (!myNavigator.MoveToFollowing("AP", "", tmpNavigator))
                                         {
@@ -4058,7 +4058,7 @@ namespace eNet
                     {
                         if (myNavigator.MoveToNext("AutoConfigScriptAddress", ""))
                         {
-                            sbyte* tmpHeapString_ = (sbyte*)Marshal.StringToHGlobalAnsi(myNavigator.Value.ToString()).ToPointer();
+                            sbyte* tmpHeapString_ = (sbyte*)Marshal.StringToHGlobalAnsi(myNavigator.Value).ToPointer();
                             sbyte* ptr1_ = tmpHeapString_;
                             sbyte* dest_ = m_pProfile->ProxySetting.szAutoConfigScriptAddress;
                             sbyte temp_;
@@ -4083,7 +4083,7 @@ namespace eNet
                     {
                         if (myNavigator.MoveToNext("ProxyServerAddress", ""))
                         {
-                            sbyte* tmpHeapString_1 = (sbyte*)Marshal.StringToHGlobalAnsi(myNavigator.Value.ToString()).
+                            sbyte* tmpHeapString_1 = (sbyte*)Marshal.StringToHGlobalAnsi(myNavigator.Value).
                                     ToPointer();
                             sbyte* ptr1_1 = tmpHeapString_1;
                             sbyte* dest_1 = m_pProfile->ProxySetting.szProxyServerAddress;
