@@ -2348,13 +2348,14 @@ namespace eNet
                 char* tmpHeapString = (char*)Marshal.StringToHGlobalUni(szProfileNameInside).ToPointer();
                 char* ptr1 = tmpHeapString;
                 char temp;
-                char* dest;
+                char* dest = m_pProfile->szName;
 
                 do
                 {
                     temp = *ptr1;
-                    *(char*)((long)(ptr1) + ((long)(m_pProfile) - (long)(tmpHeapString))) = temp;
-                    ptr1 = (char*)((long)(ptr1) + sizeof(char));
+                    *dest = temp;
+                    ptr1++;
+                    dest++;
                 } while (temp != 0);
                 Marshal.FreeHGlobal((IntPtr)tmpHeapString);
 
@@ -3582,13 +3583,14 @@ namespace eNet
                 char* tmpHeapString = (char*)Marshal.StringToHGlobalUni(myNavigator.Value).ToPointer();
                 char* ptr1 = tmpHeapString;
                 char temp;
-                char* dest;
+                char* dest = m_pProfile->szName;
 
                 do
                 {
                     temp = *ptr1;
-                    *(char*)((long)(ptr1) + ((long)(m_pProfile) - (long)(tmpHeapString))) = temp;
-                    ptr1 = (char*)((long)(ptr1) + sizeof(char));
+                    *dest = temp;
+                    ptr1++;
+                    dest++;
                 } while (temp != 0);
                 Marshal.FreeHGlobal((IntPtr)tmpHeapString);
 
