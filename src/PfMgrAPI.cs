@@ -3011,19 +3011,19 @@ namespace eNet
                     {
                         if (reader.ReadToFollowing("AutoConfigScriptAddress"))
                         {
-                            sbyte* tmpHeapString_ = (sbyte*)Marshal.StringToHGlobalAnsi(reader.ReadString()).ToPointer();
-                            sbyte* ptr1_ = tmpHeapString_;
-                            sbyte* dest_ = m_pProfile->ProxySetting.szAutoConfigScriptAddress;
-                            sbyte temp_;
+                            sbyte* tmpHeapStringA = (sbyte*)Marshal.StringToHGlobalAnsi(reader.ReadString()).ToPointer();
+                            sbyte* ptrA = tmpHeapStringA;
+                            sbyte* destA = m_pProfile->ProxySetting.szAutoConfigScriptAddress;
+                            sbyte tempA;
 
                             do
                             {
-                                temp_ = *ptr1_;
-                                *dest_ = temp_;
-                                ptr1_++;
-                                dest_++;
-                            } while (temp_ != 0);
-                            Marshal.FreeHGlobal((IntPtr)tmpHeapString_);
+                                tempA = *ptrA;
+                                *destA = tempA;
+                                ptrA++;
+                                destA++;
+                            } while (tempA != 0);
+                            Marshal.FreeHGlobal((IntPtr)tmpHeapStringA);
                         }
                         else
                         {
@@ -3044,20 +3044,20 @@ namespace eNet
                     {
                         if (reader.ReadToNextSibling("ProxyServerAddress"))
                         {
-                            sbyte* tmpHeapString_1 = (sbyte*)Marshal.StringToHGlobalAnsi(reader.ReadString()).
+                            sbyte* tmpHeapStringA = (sbyte*)Marshal.StringToHGlobalAnsi(reader.ReadString()).
                                 ToPointer();
-                            sbyte* ptr1_1 = tmpHeapString_1;
-                            sbyte* dest_1 = m_pProfile->ProxySetting.szProxyServerAddress;
-                            sbyte temp_1;
+                            sbyte* ptrA = tmpHeapStringA;
+                            sbyte* destA = m_pProfile->ProxySetting.szProxyServerAddress;
+                            sbyte tempA;
 
                             do
                             {
-                                temp_1 = *ptr1_1;
-                                *dest_1 = temp_1;
-                                ptr1_1++;
-                                dest_1++;
-                            } while (temp_1 != 0);
-                            Marshal.FreeHGlobal((IntPtr)tmpHeapString_1);
+                                tempA = *ptrA;
+                                *destA = tempA;
+                                ptrA++;
+                                destA++;
+                            } while (tempA != 0);
+                            Marshal.FreeHGlobal((IntPtr)tmpHeapStringA);
                         }
                         else
                         {
@@ -3103,20 +3103,19 @@ namespace eNet
                                 break;
                             }
 
-                            char* tmpHeapString1 = (char*)Marshal.StringToHGlobalUni(
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                                 reader.ReadString()).ToPointer();
-                            char* ptr12 = tmpHeapString1;
-                            char* dest2 = m_pProfile->SharedFolder[i].szSharedName;
-                            char temp2;
+                            ptr1 = tmpHeapString;
+                            dest = m_pProfile->SharedFolder[i].szSharedName;
 
                             do
                             {
-                                temp2 = *ptr12;
-                                *dest2 = temp2;
-                                ptr12++;
-                                dest2++;
-                            } while (temp2 != 0);
-                            Marshal.FreeHGlobal((IntPtr)tmpHeapString1);
+                                temp = *ptr1;
+                                *dest = temp;
+                                ptr1++;
+                                dest++;
+                            } while (temp != 0);
+                            Marshal.FreeHGlobal((IntPtr)tmpHeapString);
 
                             if (!reader.ReadToFollowing("SharedFolder"))
                             {
@@ -3124,19 +3123,19 @@ namespace eNet
                                 break;
                             }
 
-                            tmpHeapString1 = (char*)Marshal.StringToHGlobalUni(
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                                 reader.ReadString()).ToPointer();
-                            ptr12 = tmpHeapString1;
-                            dest2 = m_pProfile->SharedFolder[i].szSharedFolder;
+                            ptr1 = tmpHeapString;
+                            dest = m_pProfile->SharedFolder[i].szSharedFolder;
 
                             do
                             {
-                                temp2 = *ptr12;
-                                *dest2 = temp2;
-                                ptr12++;
-                                dest2++;
-                            } while (temp2 != 0);
-                            Marshal.FreeHGlobal((IntPtr)tmpHeapString1);
+                                temp = *ptr1;
+                                *dest = temp;
+                                ptr1++;
+                                dest++;
+                            } while (temp != 0);
+                            Marshal.FreeHGlobal((IntPtr)tmpHeapString);
                         }
                     }
                     else
@@ -3159,20 +3158,19 @@ namespace eNet
                 {
                     if (reader.ReadToFollowing("DefaultPrinter"))
                     {
-                        char* tmpHeapString1 = (char*)Marshal.StringToHGlobalUni(
+                        tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                             reader.ReadString()).ToPointer();
-                        char* ptr12 = tmpHeapString1;
-                        char* dest2 = m_pProfile->szDefaultPrinter;
-                        char temp2;
+                        ptr1 = tmpHeapString;
+                        dest = m_pProfile->szDefaultPrinter;
 
                         do
                         {
-                            temp2 = *ptr12;
-                            *dest2 = temp2;
-                            ptr12++;
-                            dest2++;
-                        } while (temp2 != 0);
-                        Marshal.FreeHGlobal((IntPtr)tmpHeapString1);
+                            temp = *ptr1;
+                            *dest = temp;
+                            ptr1++;
+                            dest++;
+                        } while (temp != 0);
+                        Marshal.FreeHGlobal((IntPtr)tmpHeapString);
                     }
                     else
                     {
@@ -3204,20 +3202,19 @@ namespace eNet
                                 break;
                             }
 
-                            char* tmpHeapString1 = (char*)Marshal.StringToHGlobalUni(
+                            tmpHeapString = (char*)Marshal.StringToHGlobalUni(
                                 reader.ReadString()).ToPointer();
-                            char* ptr12 = tmpHeapString1;
-                            char* dest2 = m_pProfile->LaunchProgram[i].szProgram;
-                            char temp2;
+                            ptr1 = tmpHeapString;
+                            dest = m_pProfile->LaunchProgram[i].szProgram;
 
                             do
                             {
-                                temp2 = *ptr12;
-                                *dest2 = temp2;
-                                ptr12++;
-                                dest2++;
-                            } while (temp2 != 0);
-                            Marshal.FreeHGlobal((IntPtr)tmpHeapString1);
+                                temp = *ptr1;
+                                *dest = temp;
+                                ptr1++;
+                                dest++;
+                            } while (temp != 0);
+                            Marshal.FreeHGlobal((IntPtr)tmpHeapString);
                         }
                     }
                     else
@@ -4060,19 +4057,19 @@ namespace eNet
                     {
                         if (myNavigator.MoveToNext("AutoConfigScriptAddress", ""))
                         {
-                            sbyte* tmpHeapString_ = (sbyte*)Marshal.StringToHGlobalAnsi(myNavigator.Value).ToPointer();
-                            sbyte* ptr1_ = tmpHeapString_;
-                            sbyte* dest_ = m_pProfile->ProxySetting.szAutoConfigScriptAddress;
-                            sbyte temp_;
+                            sbyte* tmpHeapStringA = (sbyte*)Marshal.StringToHGlobalAnsi(myNavigator.Value).ToPointer();
+                            sbyte* ptrA = tmpHeapStringA;
+                            sbyte* destA = m_pProfile->ProxySetting.szAutoConfigScriptAddress;
+                            sbyte tempA;
 
                             do
                             {
-                                temp_ = *ptr1_;
-                                *dest_ = temp_;
-                                ptr1_++;
-                                dest_++;
-                            } while (temp_ != 0);
-                            Marshal.FreeHGlobal((IntPtr)tmpHeapString_);
+                                tempA = *ptrA;
+                                *destA = tempA;
+                                ptrA++;
+                                destA++;
+                            } while (tempA != 0);
+                            Marshal.FreeHGlobal((IntPtr)tmpHeapStringA);
                         }
                     }
 
@@ -4085,20 +4082,20 @@ namespace eNet
                     {
                         if (myNavigator.MoveToNext("ProxyServerAddress", ""))
                         {
-                            sbyte* tmpHeapString_1 = (sbyte*)Marshal.StringToHGlobalAnsi(myNavigator.Value).
+                            sbyte* tmpHeapStringA = (sbyte*)Marshal.StringToHGlobalAnsi(myNavigator.Value).
                                     ToPointer();
-                            sbyte* ptr1_1 = tmpHeapString_1;
-                            sbyte* dest_1 = m_pProfile->ProxySetting.szProxyServerAddress;
-                            sbyte temp_1;
+                            sbyte* ptrA = tmpHeapStringA;
+                            sbyte* destA = m_pProfile->ProxySetting.szProxyServerAddress;
+                            sbyte tempA;
 
                             do
                             {
-                                temp_1 = *ptr1_1;
-                                *dest_1 = temp_1;
-                                ptr1_1++;
-                                dest_1++;
-                            } while (temp_1 != 0);
-                            Marshal.FreeHGlobal((IntPtr)tmpHeapString_1);
+                                tempA = *ptrA;
+                                *destA = tempA;
+                                ptrA++;
+                                destA++;
+                            } while (tempA != 0);
+                            Marshal.FreeHGlobal((IntPtr)tmpHeapStringA);
                         }
 
                         if (myNavigator.MoveToNext("Serverport", ""))
