@@ -636,11 +636,11 @@ namespace eNet
                                 cloneNavigator.MoveToParent();      // Profile
                                 cloneNavigator.MoveToFirstChild();  // Name
 
-                                char* xPath = (char*)Marshal.StringToHGlobalUni(cloneNavigator.Value).ToPointer();
-                                queryProfileData(fileName, xPath, m_pTempProfile);
+                                char* pfName = (char*)Marshal.StringToHGlobalUni(cloneNavigator.Value).ToPointer();
+                                queryProfileData(fileName, pfName, m_pTempProfile);
                                 // next item
                                 m_pTempProfile = m_pTempProfile + 1;
-                                Marshal.FreeHGlobal((IntPtr)xPath);
+                                Marshal.FreeHGlobal((IntPtr)pfName);
                             }
                         }
                         else
@@ -814,9 +814,9 @@ namespace eNet
             {
                 try
                 {
-                    string temp = new string(fileName);
-                    byte[] dbData = File.ReadAllBytes(temp);
-                    fs = new FileStream(temp, FileMode.Create, FileAccess.Write);
+                    string szFileName = new string(fileName);
+                    byte[] dbData = File.ReadAllBytes(szFileName);
+                    fs = new FileStream(szFileName, FileMode.Create, FileAccess.Write);
                     fs.Write(dbData, 0, dbData.Length - 4);
                 }
                 catch (Exception ex)
@@ -1052,7 +1052,7 @@ namespace eNet
             char* szApnInside;
             char* szApn;
             char tempValue;
-            char* pConnvertAddr;
+            char* dest;
 
             if (szConnName != null && fileName != null)
             {
@@ -1084,18 +1084,17 @@ namespace eNet
                                 uiBufferLen = UInt32.MaxValue;
                             }
 
-                            pConnvertAddr = (char*)Helper.malloc(uiBufferLen);
+                            dest = (char*)Helper.malloc(uiBufferLen);
 
-                            szApn = pConnvertAddr;
+                            szApn = dest;
                             szApnInside = (char*)Marshal.StringToHGlobalUni(str).ToPointer();
                             char* ptr = szApnInside;
-                            pConnvertAddr = szApn;
                             do
                             {
                                 tempValue = *ptr;
-                                *pConnvertAddr = tempValue;
+                                *dest = tempValue;
                                 ptr++;
-                                pConnvertAddr++;
+                                dest++;
 
                             } while (tempValue != 0);
 
@@ -2053,17 +2052,17 @@ namespace eNet
 
             if (m_pProfile->bSharedFolder)
             {
-                for (int iFolderCount = 0; iFolderCount < m_pProfile->nSharedFolderCount; iFolderCount++)
+                for (int i = 0; i < m_pProfile->nSharedFolderCount; i++)
                 {
                     folderCount = mxDoc.CreateElement("Folder");
 
                     sharedFolderName = mxDoc.CreateElement("SharedName");
                     sharedFolderName.AppendChild(mxDoc.CreateTextNode(
-                        new string(m_pProfile->SharedFolder[iFolderCount].szSharedName)));
+                        new string(m_pProfile->SharedFolder[i].szSharedName)));
                     folderCount.AppendChild(sharedFolderName);
                     sharedFolderPath = mxDoc.CreateElement("SharedFolder");
                     sharedFolderPath.AppendChild(mxDoc.CreateTextNode(
-                        new string(m_pProfile->SharedFolder[iFolderCount].szSharedFolder)));
+                        new string(m_pProfile->SharedFolder[i].szSharedFolder)));
                     folderCount.AppendChild(sharedFolderPath);
 
                     folderSetting.AppendChild(folderCount);
@@ -2119,12 +2118,12 @@ namespace eNet
 
             if (m_pProfile->bLaunchProgram)
             {
-                for (int iFolderCount = 0; iFolderCount < m_pProfile->nLaunchProgramCount; iFolderCount++)
+                for (int i = 0; i < m_pProfile->nLaunchProgramCount; i++)
                 {
                     nodePrgCount = mxDoc.CreateElement("Program");
 
                     nodePrgCount.AppendChild(mxDoc.CreateTextNode(
-                        new string(m_pProfile->LaunchProgram[iFolderCount].szProgram)));
+                        new string(m_pProfile->LaunchProgram[i].szProgram)));
 
                     launchPrgSetting.AppendChild(nodePrgCount);
                 }
