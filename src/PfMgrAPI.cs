@@ -870,13 +870,13 @@ namespace eNet
         unsafe public void getWindowPath(char* path)
         {
             Helper.SHGetFolderPathW(0, eCode.CSIDL_WINDOWS,
-                (IntPtr)0, 0, path);
+                0, 0, path);
         }
 
         unsafe public void getProgramFilePath (char* path)
         {
             Helper.SHGetFolderPathW(0, eCode.CSIDL_PROGRAM_FILES,
-                (IntPtr)0, 0, path);           
+                0, 0, path);           
         }
 
         unsafe public bool APExists(char* fileName, string szSSID)
